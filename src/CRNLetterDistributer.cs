@@ -1,0 +1,34 @@
+using Velneto.RISr2.Datastore.WebReference;
+using DataSetManager;
+using Velneto.RISr2.DataAccess;
+using Velneto.RISr2.Logging;
+using Velneto.RISr2.Configuration;
+using Velneto.RISr2.r2Common.Utils;
+using Velneto.RISr2.DataWindow.DataWindowBase;
+using Velneto.RISr2.Datastore;
+using Velneto.RISr2.r2Common.Configuration;
+using Velneto.RISr2.r2Common.Controls;
+using Velneto.RISr2.ReportingController;
+using Velneto.RISr2.r2Common.Word;
+using Velneto.RISr2.Datastore.Helpers;
+using Velneto.RISr2.r2Common.Reporting.Fields;
+using Velneto.RISr2.r2Common.Reporting;
+using Velneto.RISr2.Lib;
+using Velneto.RISr2.r2Common.ControlIntercept;
+using Velneto.RISr2.DataWindow;
+using System.Windows.Forms;
+using Velneto.RISr2.r2Common;
+using WordProxyInf;
+
+namespace Velneto.RISr2.DocumentDistribution
+{
+    /// <summary>
+    /// Adds no behaviour; it relies entirely on LetterDistributer.
+    /// </summary>
+    public class CRNLetterDistributer : LetterDistributer
+    {
+        public CRNLetterDistributer()
+        {
+        }
+    }
+}
