@@ -12,7 +12,6 @@ using Velneto.RISr2.r2Common.Reporting;
 using Velneto.RISr2.r2Common.Word;
 using r2Common;
 using r2Common.Fields;
-using r2DocumentDistribution.DiagnosticReports;
 
 #endregion
 

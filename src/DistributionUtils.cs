@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Velneto.RISr2.r2Common.Utils;
-using Velneto.RISr2.Checkin.GUI;
 using Velneto.RISr2.Common;
 using System.Data;
-using PCIS=Velneto.RISr2.Common.PatientCharacteristicsInfoSystem;
 using Velneto.RISr2.Datastore;
 using Velneto.RISr2.Datastore.WebReference;
 using Velneto.RISr2.Logging;
-using Velneto.RISr2.Common.Exceptions;
-using Velneto.RISr2.r2Common.Log;
 
 
 namespace Velneto.RISr2.DocumentDistribution

@@ -11,8 +11,6 @@ using Velneto.RISr2.Datastore.WebReference;
 using Velneto.RISr2.DataWindow;
 using Velneto.RISr2.DataWindow.DataWindowBase;
 using Velneto.RISr2.Logging;
-using Velneto.RISr2.Lib;
-using Velneto.RISr2.Lib.Reporting;
 using Velneto.RISr2.r2Common.Controls;
 using Velneto.RISr2.r2Common.Reporting;
 using Velneto.RISr2.r2Common.Utils;
@@ -450,6 +448,7 @@ namespace Velneto.RISr2.DocumentDistribution
 
         public static void FinalizeReportGUIless(DataSetContainer aDSC, IReportingSystem ReportingSystem, bool removePreliminary)
         {
+            PerformFinalizeReport(aDSC, ReportingSystem, removePreliminary, false);
         }
 
         /// <summary>

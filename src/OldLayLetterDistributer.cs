@@ -7,7 +7,6 @@ using Velneto.RISr2.Datastore.WebReference;
 using Velneto.RISr2.Configuration;
 using Velneto.RISr2.r2Common.Utils;
 using Velneto.RISr2.Datastore;
-using Velneto.RISr2.Constants;
 using Velneto.RISr2.r2Common.ControlIntercept;
 using System.Data;
 

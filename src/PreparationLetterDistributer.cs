@@ -1,11 +1,8 @@
 using Velneto.RISr2.Datastore;
 using Velneto.RISr2.Datastore.WebReference;
-using Velneto.RISr2.BL.SL;
-using Velneto.RISr2.Constants;
 using Velneto.RISr2.Configuration;
 using Velneto.RISr2.r2Common.ControlIntercept;
 using Velneto.RISr2.r2Common.Utils;
-using P = Velneto.RISr2.Persistors;
 using Velneto.RISr2.Logging;
 
 namespace Velneto.RISr2.DocumentDistribution

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Velneto.RISr2.DocumentDistribution;
 using Velneto.RISr2.Datastore.WebReference;
-using Velneto.RISr2.Constants;
 using Velneto.RISr2.r2Common.ControlIntercept;
 using Velneto.RISr2.Datastore;
 using System.Data;
 using Velneto.RISr2.Configuration;
 using Velneto.RISr2.r2Common.Utils;
-using Velneto.RISr2.BL.SL;
 using Velneto.RISr2.Logging;
 
 namespace Velneto.RISr2.DocumentDistribution
