@@ -88,6 +88,9 @@ namespace Velneto.RISr2.DocumentDistribution
 
                 try
                 {
+                    // A report without a map must not print with the map of the report before it.
+                    if (mReportingSystem != null) mReportingSystem.DocumentMap = null;
+                    if (mAsposeHelper != null) mAsposeHelper.DocumentMap = null;
                     // XML.1 reports carry a binary document and an optional field map; other
                     // formats carry text saved as an rtf file.
                     if (rr.FORMAT == "XML.1")

@@ -78,7 +78,8 @@ namespace Velneto.RISr2.Datastore.WebReference
         /// </summary>
         public DataSetContainerList getDSCsByKeysForLetterDistribution(decimal[] orderKeys, decimal[] requestedProcIds, decimal[] reportKeys)
         {
-            List<DataSetContainer> list = orderKeys.Select(Container).ToList();
+            OrderDetail orders = Load(new OrderDetail());
+            List<DataSetContainer> list = orderKeys.Where(key => orders.ORDERS.Rows.Find(key) != null).Select(Container).ToList();
             SPSDetail sps = Load(new SPSDetail());
             foreach (decimal id in requestedProcIds)
             {
