@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Velneto.RISr2.Logging;
+using Velneto.RISr2.r2Common.Word;
 using r2Common.Fields;
 
 namespace WordProxyInf
@@ -96,7 +97,7 @@ namespace WordProxyInf
         /// </summary>
         public void FinalizeReport()
         {
-            foreach (Field field in DocumentMap.Fields.Where(field => field.Name != "CC"))
+            foreach (Field field in DocumentMap.Fields.Where(field => field.Name != ReportHelper.CC_FIELD))
             {
                 mDocument.RemoveBookmark(field.Id);
             }

@@ -5,6 +5,7 @@ using Velneto.RISr2.Datastore.WebReference;
 using Velneto.RISr2.Logging;
 using Velneto.RISr2.r2Common.Controls;
 using Velneto.RISr2.r2Common.Reporting;
+using Velneto.RISr2.r2Common.Word;
 using r2Common.Fields;
 
 namespace r2AsposeProxy
@@ -73,7 +74,7 @@ namespace r2AsposeProxy
                 }
             }
 
-            foreach (Field field in DocumentMap.Fields.Where(field => field.Name != "CC"))
+            foreach (Field field in DocumentMap.Fields.Where(field => field.Name != ReportHelper.CC_FIELD))
             {
                 mDocument.RemoveBookmark(field.Id);
             }

@@ -17,7 +17,10 @@ namespace Velneto.RISr2.r2Common.Word
     /// </summary>
     public static class ReportHelper
     {
-        private const string CC_FIELD = "CC";
+        /// <summary>
+        /// Name of the field that holds a carbon copy recipient's address.
+        /// </summary>
+        public const string CC_FIELD = "CC";
 
         /// <summary>
         /// Writes the container's values into every data field of the document.

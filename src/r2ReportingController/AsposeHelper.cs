@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Velneto.RISr2.DataWindow.DataWindowBase;
 using Velneto.RISr2.Datastore.WebReference;
+using Velneto.RISr2.r2Common.Word;
 using r2Common.Fields;
 
 namespace r2ReportingController
@@ -12,8 +13,6 @@ namespace r2ReportingController
     /// </summary>
     public class AsposeHelper
     {
-        private const string CC_FIELD = "CC";
-
         private Stubs.Aspose.Document mDocument;
         private int mCCChanges;
 
@@ -86,7 +85,7 @@ namespace r2ReportingController
         public void SetCCFields(string ccAddress)
         {
             mCCChanges = 0;
-            foreach (Field field in DocumentMap.GetFieldByName(CC_FIELD))
+            foreach (Field field in DocumentMap.GetFieldByName(ReportHelper.CC_FIELD))
             {
                 if (mDocument.SetBookmarkText(field.Id, field.FieldBegin + ccAddress + field.FieldEnd)) mCCChanges++;
             }
