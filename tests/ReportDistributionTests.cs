@@ -173,16 +173,21 @@ namespace Velneto.RISr2.DocumentDistribution.Tests
         public void LocalPrinterPrintsAReportWithoutMapOnceAfterOneWithCarbonCopies()
         {
             Store(901, 1, "FORMAT", "RTF", "DOCUMENT_TEXT", "Plain report", "MAP", DBNull.Value);
+            Store(902, 1, "DOCUMENT", Encoding.ASCII.GetBytes("Plain document"), "MAP", DBNull.Value);
             Edit<ReportDetail>(ds =>
             {
-                Add(ds.REPORT_CC, "REPORT_KEY", 901m, "ADDRESS_KEY", 1m, "RESOURCE_ID", 5m);
-                Add(ds.REPORT_CC, "REPORT_KEY", 901m, "ADDRESS_KEY", 2m, "RESOURCE_ID", 6m);
+                foreach (decimal key in new[] { 901m, 902m })
+                {
+                    Add(ds.REPORT_CC, "REPORT_KEY", key, "ADDRESS_KEY", 1m, "RESOURCE_ID", 5m);
+                    Add(ds.REPORT_CC, "REPORT_KEY", key, "ADDRESS_KEY", 2m, "RESOURCE_ID", 6m);
+                }
             });
-            DiagnosticReportLocalPrinterDistributer distributer = new DiagnosticReportLocalPrinterDistributer(Details(false, true), Load(900, 901), 1);
+            DiagnosticReportLocalPrinterDistributer distributer = new DiagnosticReportLocalPrinterDistributer(Details(false, true), Load(900, 901, 902), 1);
 
-            Assert.Equal(2, Run(distributer));
+            Assert.Equal(3, Run(distributer));
 
-            Assert.Equal(new[] { Job(Jane), Job(John), "Printer: Printer1\nCopies: 2\n\nPlain report" }, PrintJobs());
+            Assert.Equal(new[] { Job(Jane), Job(John), "Printer: Printer1\nCopies: 2\n\nPlain report", "Printer: Printer1\nCopies: 2\n\nPlain document" }, PrintJobs());
+            Assert.Equal("Y", Stored(902, 1)["DISTRIBUTED"]);
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace Velneto.RISr2.Datastore.WebReference
             public decimal VERSION { get { return Get<decimal>(); } set { Set(value); } }
             public string FORMAT { get { return Get<string>(); } set { Set(value); } }
             public byte[] DOCUMENT { get { return Get<byte[]>(); } set { Set(value); } }
-            public string MAP { get { return Get<string>(); } set { Set(value); } }
+            public string MAP { get { return IsNull("MAP") ? null : Get<string>(); } set { Set(value); } }
             public string DOCUMENT_TEXT { get { return Get<string>(); } set { Set(value); } }
             public decimal APPROVED_BY_RESOURCE_ID_KEY { get { return Get<decimal>(); } set { Set(value); } }
             public DateTime APPROVED_DATE { get { return Get<DateTime>(); } set { Set(value); } }
