@@ -48,7 +48,7 @@ namespace r2AsposeProxy
             mRemovePreliminary = removePreliminary;
             mDisplayMessages = displayMessages;
             mDocument = new Stubs.Aspose.Document(mReport.DOCUMENT);
-            DocumentMap = DocumentMap.Deserialize(mReport.IsNull("MAP") ? null : mReport.MAP) ?? new DocumentMap();
+            DocumentMap = DocumentMap.Deserialize(mReport.MAP) ?? new DocumentMap();
         }
 
         public DocumentMap DocumentMap { get; set; }

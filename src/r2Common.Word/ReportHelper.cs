@@ -27,7 +27,7 @@ namespace Velneto.RISr2.r2Common.Word
         /// </summary>
         public static void Populate(IReportingSystem reportingSystem, byte[] templateContents, string filePath, DWContainer dwc, bool protect, bool approve, DataSetContainer dsc)
         {
-            WriteDataFields(reportingSystem, dwc, field => true);
+            WriteDataFields(reportingSystem.DocumentMap, dwc, field => true, reportingSystem.SetFieldValue);
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace Velneto.RISr2.r2Common.Word
         /// </summary>
         public static void PopulateSpecificDataFields(IReportingSystem reportingSystem, string filePath, DWContainer dwc, bool protect, bool approve, DataSetContainer dsc, List<Control> updatedControls)
         {
-            WriteDataFields(reportingSystem, dwc, field => updatedControls.Any(control => control.Name == field.Name));
+            WriteDataFields(reportingSystem.DocumentMap, dwc, field => updatedControls.Any(control => control.Name == field.Name), reportingSystem.SetFieldValue);
         }
 
         public static bool HasCCField(DocumentMap map)
@@ -64,14 +64,18 @@ namespace Velneto.RISr2.r2Common.Word
             SetCCFields(reportingSystem, string.Join(Environment.NewLine, ccHelper.GetCCAddressKeys().Select(cc => ccHelper.GetAddress(cc.Key, cc.Value))));
         }
 
-        private static void WriteDataFields(IReportingSystem reportingSystem, DWContainer dwc, Func<Field, bool> pick)
+        /// <summary>
+        /// Writes the text of each picked data field's control, between the field's begin and
+        /// end, through setFieldValue; fields without a control are left as they are.
+        /// </summary>
+        internal static void WriteDataFields(DocumentMap map, DWContainer dwc, Func<Field, bool> pick, Action<Field, string> setFieldValue)
         {
-            foreach (DataField field in reportingSystem.DocumentMap.Fields.OfType<DataField>().Where(pick))
+            foreach (DataField field in map.Fields.OfType<DataField>().Where(pick))
             {
                 Control control = dwc.Controls[field.Name];
                 if (control != null)
                 {
-                    reportingSystem.SetFieldValue(field, field.FieldBegin + control.Text + field.FieldEnd);
+                    setFieldValue(field, field.FieldBegin + control.Text + field.FieldEnd);
                 }
             }
         }

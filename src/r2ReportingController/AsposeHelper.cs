@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
-using System.Windows.Forms;
 using Velneto.RISr2.DataWindow.DataWindowBase;
 using Velneto.RISr2.Datastore.WebReference;
 using Velneto.RISr2.r2Common.Word;
@@ -64,14 +62,7 @@ namespace r2ReportingController
         /// </summary>
         public void PopulateDocument(DWContainer dwc, DataSetContainer dsc)
         {
-            foreach (DataField field in DocumentMap.Fields.OfType<DataField>())
-            {
-                Control control = dwc.Controls[field.Name];
-                if (control != null)
-                {
-                    SetFieldValue(field, field.FieldBegin + control.Text + field.FieldEnd, DocumentMap.FieldContentType.Static);
-                }
-            }
+            ReportHelper.WriteDataFields(DocumentMap, dwc, field => true, (field, value) => SetFieldValue(field, value, DocumentMap.FieldContentType.Static));
         }
 
         public void SaveAsDoc(string path)
