@@ -150,8 +150,11 @@ namespace Velneto.RISr2.DocumentDistribution
                         {
                             mReportingSystem.Close();
                         }
-                        // Only the map file is removed here; the document file itself is left in
-                        // the reporting path.
+                        // The document file and its map file are removed from the reporting path.
+                        if (File.Exists(path))
+                        {
+                            File.Delete(path);
+                        }
                         if (File.Exists(Path.ChangeExtension(path, ".xml")))
                         {
                             File.Delete(Path.ChangeExtension(path, ".xml"));

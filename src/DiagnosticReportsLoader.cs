@@ -59,6 +59,8 @@ namespace Velneto.RISr2.DocumentDistribution
             }
 
             ReportDetail rd = GetReports(tempPortion);
+            // A chunk the service does not answer fails, and its keys stay for the next call.
+            if (rd == null) throw new Exception("Failed to load reports");
 
             if (rd != null)
             {

@@ -264,7 +264,7 @@ namespace Velneto.RISr2.DocumentDistribution
                     }
                 }
 
-                Logger.LogDebug("FindInterpretationDocument - Document keys that are associated to current SPS code/RP code/series key are: " + string.Join(",", interpretationLetters.Select(key => key.ToString()).ToArray()), Logger.Layers.Document);
+                Logger.LogDebug("FindInterpretationDocument - Document keys that are associated to current SPS code/RP code/series key are: " + string.Join(",", interpretationLetters.Select(key => key.DOCUMENT_KEY.ToString()).ToArray()), Logger.Layers.Document);
 
                 return interpretationLetters;
             }

@@ -53,9 +53,8 @@ namespace Velneto.RISr2.DocumentDistribution
                 // Check document type to see if it is a follow up letter.
                 if (docTypeKey != null)
                 {
-                    // Substring test on the configured list, so a key such as 1 also matches an
-                    // entry like 12.
-                    if (!GUIConfiguration.getInstance().DocumentTypeFollowupLetter.Contains(docTypeKey.Value.ToString()))
+                    // The key must equal a whole entry of the comma-separated configured list.
+                    if (!GUIConfiguration.getInstance().DocumentTypeFollowupLetter.Split(',').Select(entry => entry.Trim()).Contains(docTypeKey.Value.ToString()))
                     {
                         OutputMessage = GUIIntercept.ApplyTranslation("This is not a follow up letter type.");
                         result = ResultType.Fail;

@@ -122,13 +122,13 @@ namespace Velneto.RISr2.DocumentDistribution
                     else
                     {
                         //strore new selection
-                        drr = DistributionUtils.FindInterpretationDocument(aDSC.ppsDetail.INTERPRETATION_RESOLUTION[0].INTERPRETATION_TYPE_KEY, Decimal.Parse(((SystemConfiguration)GUIConfiguration.getInstance()).DocumentTypeInterpretationLayLetter), aDSC);
+                        drr = DistributionUtils.FindInterpretationDocument(aDSC.ppsDetail.INTERPRETATION_RESOLUTION[0].INTERPRETATION_TYPE_KEY, docTypeKey, aDSC);
                     }
                 }
                 else if (aDSC.reportDetail != null && aDSC.reportDetail.REPORT.Count > 0 && !aDSC.reportDetail.REPORT[0].IsINTERPRETATION_TYPE_KEYNull())//No DS defined but valid for now, look for doc
                 {
                     //interpretatio type from report
-                    drr = DistributionUtils.FindInterpretationDocument(aDSC.reportDetail.REPORT[0].INTERPRETATION_TYPE_KEY, Decimal.Parse(((SystemConfiguration)GUIConfiguration.getInstance()).DocumentTypeInterpretationLayLetter), aDSC);
+                    drr = DistributionUtils.FindInterpretationDocument(aDSC.reportDetail.REPORT[0].INTERPRETATION_TYPE_KEY, docTypeKey, aDSC);
 
                 }
 

@@ -172,25 +172,33 @@ namespace Velneto.RISr2.DocumentDistribution
         
         /// <summary>
         /// Stores the reporting system in an instance field, which then steers CreateLetter onto
-        /// the Word path. Because the factory hands out shared instances, concurrent calls on one
-        /// handler overwrite each other's field.
+        /// the Word path. The factory hands out shared instances, so letters are built one at a
+        /// time under the lock, and a helper from an earlier call is cleared.
         /// </summary>
         public virtual byte[] LoadDocument( decimal docKey, DataSetContainer aDSC, DWContainer aDWC, IReportingSystem reportingSystem, bool FinalizeReport, out string OutputMessage, out ResultType result )
         {
-            aWP = reportingSystem;
+            lock( mLock )
+            {
+                aWP = reportingSystem;
+                mAsposeHelper = null;
 
-            return CreateLetter( docKey, aDSC, aDWC, FinalizeReport, out OutputMessage, out result );
+                return CreateLetter( docKey, aDSC, aDWC, FinalizeReport, out OutputMessage, out result );
+            }
         }
 
         /// <summary>
-        /// Sets only the Aspose helper; a reporting system left over from an earlier call is not
-        /// cleared and still takes priority in CreateLetter.
+        /// Sets the Aspose helper and clears a reporting system left over from an earlier call, so
+        /// the letter is built with the given helper.
         /// </summary>
         public byte[] LoadDocument( decimal docKey, DataSetContainer aDSC, DWContainer aDWC, AsposeHelper asposeHelper, bool FinalizeReport, out string OutputMessage, out ResultType result )
         {
-            mAsposeHelper = asposeHelper;
+            lock( mLock )
+            {
+                aWP = null;
+                mAsposeHelper = asposeHelper;
 
-            return CreateLetter( docKey, aDSC, aDWC, FinalizeReport, out OutputMessage, out result );
+                return CreateLetter( docKey, aDSC, aDWC, FinalizeReport, out OutputMessage, out result );
+            }
         }
 
         private static Object mLock = new Object();
@@ -260,7 +268,7 @@ namespace Velneto.RISr2.DocumentDistribution
                 String timestamp = DateTime.Now.ToFileTimeUtc().ToString();
                 filePath = String.Format("{0}\\{1}.{2}", ReportingSettings.ReportingPath, String.Format("R{0}_{1}_{2}", aDSC.orderDetail.ORDERS[0].ORDER_KEY, timestamp, Thread.CurrentThread.ManagedThreadId), "doc");
 
-                if( aWP == null && mAsposeHelper == null )
+                if( mAsposeHelper == null && !( WordProxyFactory.IsWordInstalled && !WordProxyFactory.UseAdobeInsteadOfWord && aWP != null ) )
                 {
                     Logger.Log( 124445, "Can't create reporting system object. Document key = " + docKey.ToString());
                     OutputMessage = GUIIntercept.ApplyTranslation("Can't create reporting system object.");
@@ -269,8 +277,8 @@ namespace Velneto.RISr2.DocumentDistribution
                 }
 
                 // The Word path runs only when Word is installed, Adobe is not preferred and a
-                // reporting system was supplied; in every other case the Aspose helper is used and
-                // must not be null.
+                // reporting system was supplied; in every other case the Aspose helper, checked
+                // above, is used.
                 if( WordProxyFactory.IsWordInstalled && !WordProxyFactory.UseAdobeInsteadOfWord && aWP != null )
                 {
                     string tempMap = aWP.BuildDocumentToFile( templateRow.CONTENTS, templateRow.MAP, filePath, autoTextDetails.Doc, autoTextDetails.Map );
@@ -343,7 +351,7 @@ namespace Velneto.RISr2.DocumentDistribution
                     {
                         // The auto text document and its map are written side by side as ATkey.doc
                         // and ATkey.xml so that InsertDocumentMap can locate the map next to the
-                        // file.
+                        // file; both are removed once inserted.
                         string bookmarkName = Path.Combine( ReportingSettings.ReportingAutoTextPath, "AT" + aDocRow.AUTO_TEXT_KEY.ToString() + ".doc" );
                         File.WriteAllBytes( bookmarkName, autoTextDetails.Doc );
                         File.WriteAllText( Path.ChangeExtension( bookmarkName, ".xml" ), autoTextDetails.Map );
@@ -365,6 +373,8 @@ namespace Velneto.RISr2.DocumentDistribution
                                 mAsposeHelper.RenameBookmarks( mAsposeHelper.DocumentMap.OldFields, oldFields );
                             }
                         }
+                        File.Delete( bookmarkName );
+                        File.Delete( Path.ChangeExtension( bookmarkName, ".xml" ) );
                     }
 
                     //
@@ -392,7 +402,9 @@ namespace Velneto.RISr2.DocumentDistribution
             {
                 try
                 {
-                    // A failed delete is only logged, so it never replaces the letter result.
+                    // A failed delete is only logged, so it never replaces the letter result. The
+                    // Word document is closed first, also after a failure, to release the file.
+                    if( aWP != null ) aWP.Close( false );
                     if( File.Exists( filePath ) ) File.Delete( filePath );                
                 }
                 catch( Exception ex )

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Velneto.RISr2.Configuration;
 using Velneto.RISr2.Datastore;
 using Velneto.RISr2.Datastore.WebReference;
@@ -62,7 +63,7 @@ namespace Velneto.RISr2.DocumentDistribution
                 {
                     return mReminderLetterDistributer;
                 }
-                else if( GUIConfiguration.getInstance().DocumentTypeFollowupLetter.Contains( docTypeKey.Value.ToString() ) )
+                else if( GUIConfiguration.getInstance().DocumentTypeFollowupLetter.Split( ',' ).Select( entry => entry.Trim() ).Contains( docTypeKey.Value.ToString() ) )
                 {
                     if( GUIConfiguration.getInstance().MammographyFlowInUse == "US_MM" &&
                         aDSC.orderDetail != null &&
@@ -74,7 +75,7 @@ namespace Velneto.RISr2.DocumentDistribution
                         return mFollowupLetterDistributer;
                     }
                 }
-                else if( GUIConfiguration.getInstance().DocumentTypeRecallLetter.Contains( docTypeKey.Value.ToString() ) )
+                else if( GUIConfiguration.getInstance().DocumentTypeRecallLetter.Split( ',' ).Select( entry => entry.Trim() ).Contains( docTypeKey.Value.ToString() ) )
                 {
                     if( GUIConfiguration.getInstance().MammographyFlowInUse == "US_MM" &&
                         aDSC.orderDetail != null &&

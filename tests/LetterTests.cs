@@ -157,6 +157,25 @@ namespace Velneto.RISr2.DocumentDistribution.Tests
             Assert.Equal(missing, message);
         }
 
+        /// <summary>
+        /// Key 5 stands inside the entry 35 of the list but is no entry of it.
+        /// </summary>
+        [Theory]
+        [InlineData(8, 1, "This is not a follow up letter type.")]
+        [InlineData(9, 2, "This is not a recall letter type.")]
+        public void Validate_FollowupAndRecallTakeOnlyWholeEntriesOfTheirTypeList(int type, int followupType, string expected)
+        {
+            GUIConfiguration.getInstance().DocumentTypeFollowupLetter = "35, 8";
+            GUIConfiguration.getInstance().DocumentTypeRecallLetter = "35, 9";
+            DataSetContainer dsc = Mammo(followupType);
+            ILetterDistributer handler = Handler("US_MM", type, dsc);
+
+            Assert.Null(Handler("US_MM", 5, dsc));
+            Assert.Equal(type, handler.Validate(type, dsc, out message, out result));
+            Assert.Equal(-1, handler.Validate(5, dsc, out message, out result));
+            Assert.Equal(expected, message);
+        }
+
         [Theory]
         [InlineData("US_MM", 8, 1, "MF_US_MM", "Old US mammography workflow is not active.")]
         [InlineData("US_MM", 9, 2, "MF_US_MM", "Old US mammography workflow is not active.")]
@@ -325,6 +344,18 @@ namespace Velneto.RISr2.DocumentDistribution.Tests
             Assert.Equal(ResultType.Success, result);
             string text = Regex.Replace(Encoding.UTF8.GetString(letter), @"\[\[/?[^\[\]]+\]\]", "");
             Assert.StartsWith("Dear Anna Example,\nthank you for your visit. Your order number is 100.\n", text);
+        }
+
+        [Fact]
+        public void LoadDocument_BuildsWithTheGivenHelperAfterALetterThroughWord()
+        {
+            DataSetContainer dsc = Order(100);
+            ILetterDistributer handler = LetterDistributerFactory.getDistributer(1, dsc);
+            handler.LoadDocument(10, dsc, new DWContainer(), WordProxyFactory.CreateInstance(), true, out message, out result);
+            AsposeHelper helper = new AsposeHelper();
+
+            Assert.NotNull(handler.LoadDocument(10, dsc, new DWContainer(), helper, true, out message, out result));
+            Assert.NotNull(helper.DocumentMap);
         }
 
         [Theory]

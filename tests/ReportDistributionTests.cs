@@ -34,6 +34,32 @@ namespace Velneto.RISr2.DocumentDistribution.Tests
         }
 
         [Fact]
+        public void ReportsLoaderKeepsTheKeysOfAChunkTheServiceDoesNotAnswer()
+        {
+            UnansweredOnceLoader loader = new UnansweredOnceLoader();
+            loader.Init(Contexts(900));
+
+            Assert.Throws<Exception>(() => loader.GetNextChunk(10));
+            Assert.Equal(1, loader.GetNumberOfRemainingRecords());
+            Assert.Equal(900m, Assert.Single(loader.GetNextChunk(10).List).reportDetail.REPORT[0].REPORT_KEY);
+        }
+
+        /// <summary>
+        /// The report service gives no answer to the first chunk.
+        /// </summary>
+        private class UnansweredOnceLoader : DiagnosticReportsLoader
+        {
+            private bool answered;
+
+            protected override ReportDetail GetReports(List<decimal> keys)
+            {
+                bool answer = answered;
+                answered = true;
+                return answer ? base.GetReports(keys) : null;
+            }
+        }
+
+        [Fact]
         public void HistoryLoaderPutsAllVersionsOfAKeyInOneContainerAndDropsKeysWithoutHistory()
         {
             Store(900, 2);
