@@ -59,8 +59,6 @@ namespace Velneto.RISr2.DocumentDistribution
             }
 
             ReportDetail rd = GetReports(tempPortion);
-            // A chunk the service does not answer fails, and its keys stay for the next call.
-            if (rd == null) throw new Exception("Failed to load reports");
 
             if (rd != null)
             {
@@ -76,6 +74,11 @@ namespace Velneto.RISr2.DocumentDistribution
                     dsc.reportDetail.REPORT.ImportRow(row);
                     tempList.Add(dsc);
                 }
+            }
+            else
+            {
+                // A chunk the service does not answer fails, and its keys stay for the next call.
+                throw new Exception("Failed to load reports");
             }
 
             //cleanup

@@ -268,7 +268,10 @@ namespace Velneto.RISr2.DocumentDistribution
                 String timestamp = DateTime.Now.ToFileTimeUtc().ToString();
                 filePath = String.Format("{0}\\{1}.{2}", ReportingSettings.ReportingPath, String.Format("R{0}_{1}_{2}", aDSC.orderDetail.ORDERS[0].ORDER_KEY, timestamp, Thread.CurrentThread.ManagedThreadId), "doc");
 
-                if( mAsposeHelper == null && !( WordProxyFactory.IsWordInstalled && !WordProxyFactory.UseAdobeInsteadOfWord && aWP != null ) )
+                // The Word path runs only when Word is installed, Adobe is not preferred and a
+                // reporting system was supplied; in every other case the Aspose helper is used.
+                bool useWord = WordProxyFactory.IsWordInstalled && !WordProxyFactory.UseAdobeInsteadOfWord && aWP != null;
+                if( !useWord && mAsposeHelper == null )
                 {
                     Logger.Log( 124445, "Can't create reporting system object. Document key = " + docKey.ToString());
                     OutputMessage = GUIIntercept.ApplyTranslation("Can't create reporting system object.");
@@ -276,10 +279,7 @@ namespace Velneto.RISr2.DocumentDistribution
                     return null;
                 }
 
-                // The Word path runs only when Word is installed, Adobe is not preferred and a
-                // reporting system was supplied; in every other case the Aspose helper, checked
-                // above, is used.
-                if( WordProxyFactory.IsWordInstalled && !WordProxyFactory.UseAdobeInsteadOfWord && aWP != null )
+                if( useWord )
                 {
                     string tempMap = aWP.BuildDocumentToFile( templateRow.CONTENTS, templateRow.MAP, filePath, autoTextDetails.Doc, autoTextDetails.Map );
                     // An empty map string from BuildDocumentToFile is the signal that generation
