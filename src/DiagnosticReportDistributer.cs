@@ -163,7 +163,7 @@ namespace Velneto.RISr2.DocumentDistribution
                         stringRepresentation);
                     Logger.Log(125260, message);
 
-                    (RISDataStore.getInstance() as ServiceWse).reportApprovedByReportKeys(subArrayReportKey);
+                    RISDataStore.getInstance().reportApprovedByReportKeys(subArrayReportKey);
 
                     message = string.Format("Finished changing status to approved to reports: {0}",
                         stringRepresentation);

@@ -31,7 +31,7 @@ namespace Velneto.RISr2.DocumentDistribution
                 ReportDetail rd = null;
                 try
                 {
-                    rd=(RISDataStore.getInstance() as ServiceWse).getReportVersionHistory(mDataSource[i]);
+                    rd=RISDataStore.getInstance().getReportVersionHistory(mDataSource[i]);
                 }
                 catch (Exception e)
                 {

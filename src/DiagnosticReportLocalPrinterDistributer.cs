@@ -199,7 +199,7 @@ namespace Velneto.RISr2.DocumentDistribution
                 var reportKeys = subArrayIndex.Select(i => dscList.List[i].reportDetail.REPORT[0].REPORT_KEY).ToArray();
                 var versions = subArrayIndex.Select(i => dscList.List[i].reportDetail.REPORT[0].VERSION).ToArray();
             
-                var res = (RISDataStore.getInstance() as ServiceWse).SetReportsVersionDistributed(reportKeys, versions, mDocumentDistributionDetails);
+                var res = RISDataStore.getInstance().SetReportsVersionDistributed(reportKeys, versions, mDocumentDistributionDetails);
                 // The service must return one flag per report in the same order; anything else
                 // fails the whole audit.
                 if(res==null || res.Length!=subArrayIndex.Length)

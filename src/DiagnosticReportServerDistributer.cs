@@ -33,11 +33,11 @@ namespace Velneto.RISr2.DocumentDistribution
             // through manual distribution.
             if (mTaskQueueKey != null)
             {
-                res = (RISDataStore.getInstance() as ServiceWse).DistributeReportsByAppServer(arrDSCs, mDocumentDistributionDetails,mTaskQueueKey.Value);
+                res = RISDataStore.getInstance().DistributeReportsByAppServer(arrDSCs, mDocumentDistributionDetails,mTaskQueueKey.Value);
             }
             else
             {
-                res = (RISDataStore.getInstance() as ServiceWse).ManuallyDistributeReports(arrDSCs, mDocumentDistributionDetails);
+                res = RISDataStore.getInstance().ManuallyDistributeReports(arrDSCs, mDocumentDistributionDetails);
             }
             return res;
         }

@@ -40,7 +40,7 @@ namespace Velneto.RISr2.DocumentDistribution
         {
             // Only the first data set container is sent, so the array must hold at least one
             // element.
-            return ((ServiceWse)RISDataStore.getInstance()).DistributeSelectedCarbonCopies(arrDSCs[0], this.mDocumentDistributionDetails, this.mArrCCsAddrResId);
+            return RISDataStore.getInstance().DistributeSelectedCarbonCopies(arrDSCs[0], this.mDocumentDistributionDetails, this.mArrCCsAddrResId);
         }
 
         #endregion

@@ -111,7 +111,7 @@ namespace Velneto.RISr2.DocumentDistribution
 
         protected virtual ReportDetail GetReports(List<decimal> keys)
         {
-            return (RISDataStore.getInstance() as ServiceWse).getReportsByReportKey(keys.ToArray());
+            return RISDataStore.getInstance().getReportsByReportKey(keys.ToArray());
         }
     }
 }

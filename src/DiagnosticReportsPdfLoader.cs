@@ -14,7 +14,7 @@ namespace Velneto.RISr2.DocumentDistribution
         protected override ReportDetail GetReports(List<decimal> keys)
         {
             // The list is copied to an array because the web service takes an array of keys.
-            return ((ServiceWse)RISDataStore.getInstance()).getReportsAsPDF(keys.ToArray());
+            return RISDataStore.getInstance().getReportsAsPDF(keys.ToArray());
         }
 
         #endregion

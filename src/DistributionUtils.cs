@@ -503,7 +503,7 @@ namespace Velneto.RISr2.DocumentDistribution
             string languageFilter = string.Empty;
 
             if (
-                DocumentTypeKey != Convert.ToDecimal(((Configuration.SystemConfiguration)r2Common.Utils.GUIConfiguration.getInstance()).DocumentTypeDiagnosticReport)
+                DocumentTypeKey != Convert.ToDecimal(GUIConfiguration.getInstance().DocumentTypeDiagnosticReport)
                 &&
                 DocumentTypeKey != GUIConfiguration.getInstance().DocumentTypeCRNLetter
                 && DocumentTypeKey != GUIConfiguration.getInstance().DocumentTypeCRNSmsLetter
@@ -542,9 +542,9 @@ namespace Velneto.RISr2.DocumentDistribution
 
             Velneto.RISr2.Logging.Logger.LogDebug("GetOrgStrurctureFilter - DocumentTypeKey : " + DocumentTypeKey, LogHandler.Layers.Document);
 
-            if (DocumentTypeKey == Convert.ToDecimal(((Configuration.SystemConfiguration)r2Common.Utils.GUIConfiguration.getInstance()).DocumentTypeDiagnosticReport)
+            if (DocumentTypeKey == Convert.ToDecimal(GUIConfiguration.getInstance().DocumentTypeDiagnosticReport)
                 ||
-                DocumentTypeKey == ((Configuration.SystemConfiguration)r2Common.Utils.GUIConfiguration.getInstance()).DocumentTypeCRNLetter
+                DocumentTypeKey == GUIConfiguration.getInstance().DocumentTypeCRNLetter
                 || DocumentTypeKey == GUIConfiguration.getInstance().DocumentTypeCRNSmsLetter
                 )
             {
@@ -568,7 +568,7 @@ namespace Velneto.RISr2.DocumentDistribution
 
                         // In both branches, documents with a null org structure key always match,
                         // so they act as shared templates.
-                        if (((Configuration.SystemConfiguration)r2Common.Utils.GUIConfiguration.getInstance()).IncludeOrgStructureHeirarchyInTemplates)                    
+                        if (GUIConfiguration.getInstance().IncludeOrgStructureHeirarchyInTemplates)                    
                             OrgStructureFilter = " AND (" + Modality.MODALITY.ORG_STRUCTURE_KEYColumn.ColumnName + " in (" + depts + ") OR " + Modality.MODALITY.ORG_STRUCTURE_KEYColumn.ColumnName + " is null)";                    
                         else
                             OrgStructureFilter = " AND (" + Modality.MODALITY.ORG_STRUCTURE_KEYColumn.ColumnName + " = " + modality.ORG_STRUCTURE_KEY + " OR " + Modality.MODALITY.ORG_STRUCTURE_KEYColumn.ColumnName + " is null)";
@@ -588,9 +588,9 @@ namespace Velneto.RISr2.DocumentDistribution
 
             Velneto.RISr2.Logging.Logger.LogDebug("GetOrgStructureSort - DocumentTypeKey : " + DocumentTypeKey, LogHandler.Layers.Document);
 
-            if (DocumentTypeKey == Convert.ToDecimal(((Configuration.SystemConfiguration)r2Common.Utils.GUIConfiguration.getInstance()).DocumentTypeDiagnosticReport)
+            if (DocumentTypeKey == Convert.ToDecimal(GUIConfiguration.getInstance().DocumentTypeDiagnosticReport)
                 ||
-                DocumentTypeKey == ((Configuration.SystemConfiguration)r2Common.Utils.GUIConfiguration.getInstance()).DocumentTypeCRNLetter
+                DocumentTypeKey == GUIConfiguration.getInstance().DocumentTypeCRNLetter
                 || DocumentTypeKey == GUIConfiguration.getInstance().DocumentTypeCRNSmsLetter
                 )
             {

@@ -32,7 +32,7 @@ namespace Velneto.RISr2.DocumentDistribution
             // Only the first REPORT row is touched; an empty REPORT table throws here, unlike the
             // guarded checks below.
             ReportDS.REPORT[0].APPROVED_BY_RESOURCE_ID_KEY = ActiveUser;
-            ReportDS.REPORT[0].APPROVED_DATE = (DateTime)DateTime.Now;
+            ReportDS.REPORT[0].APPROVED_DATE = DateTime.Now;
         }
 
         /// <summary>

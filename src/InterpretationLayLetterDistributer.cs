@@ -29,7 +29,7 @@ namespace Velneto.RISr2.DocumentDistribution
 
                 // The workflow gate runs first, so no other check is reached when another
                 // mammography flow is configured.
-                if (((SystemConfiguration)GUIConfiguration.getInstance()).MammographyFlowInUse != "EAMER_MM")
+                if (GUIConfiguration.getInstance().MammographyFlowInUse != "EAMER_MM")
                 {
                     OutputMessage = GUIIntercept.ApplyTranslation("EAMER mammography workflow is not active.");
                     result = ResultType.Fail;
@@ -53,7 +53,7 @@ namespace Velneto.RISr2.DocumentDistribution
                 if (docTypeKey == null)
                 {
                     decimal dKey;
-                    bool success = decimal.TryParse(((SystemConfiguration)GUIConfiguration.getInstance()).DocumentTypeInterpretationLayLetter, out dKey);
+                    bool success = decimal.TryParse(GUIConfiguration.getInstance().DocumentTypeInterpretationLayLetter, out dKey);
                     if (success)
                     {
                         docTypeKey = dKey;
@@ -165,13 +165,13 @@ namespace Velneto.RISr2.DocumentDistribution
 
             // The patient's language is used only when the configuration enables it and the first
             // PERSON row has a language key. Otherwise the default system language is used.
-            if (((SystemConfiguration)GUIConfiguration.getInstance()).PatientLanguageLayLetters)
+            if (GUIConfiguration.getInstance().PatientLanguageLayLetters)
             {
                 //against patient language
                 if (aDSC.patientDetail.PERSON[0].IsLANGUAGE_KEYNull())
                 {
                     //use default system language
-                    LanguageFilter = " AND (" + aDSC.patientDetail.PERSON.LANGUAGE_KEYColumn.ColumnName + " = " + ((SystemConfiguration)GUIConfiguration.getInstance()).DefaultSystemLanguageKey + ")";
+                    LanguageFilter = " AND (" + aDSC.patientDetail.PERSON.LANGUAGE_KEYColumn.ColumnName + " = " + GUIConfiguration.getInstance().DefaultSystemLanguageKey + ")";
                 }
                 else
                 {
@@ -182,7 +182,7 @@ namespace Velneto.RISr2.DocumentDistribution
             else
             {
                 //use default system language
-                LanguageFilter = " AND (" + aDSC.patientDetail.PERSON.LANGUAGE_KEYColumn.ColumnName + " = " + ((SystemConfiguration)GUIConfiguration.getInstance()).DefaultSystemLanguageKey + ")";
+                LanguageFilter = " AND (" + aDSC.patientDetail.PERSON.LANGUAGE_KEYColumn.ColumnName + " = " + GUIConfiguration.getInstance().DefaultSystemLanguageKey + ")";
             }
 
             return LanguageFilter;

@@ -30,7 +30,7 @@ namespace Velneto.RISr2.DocumentDistribution
             {
                 // The workflow gate runs first, so no other check is reached when another
                 // mammography flow is configured.
-                if (((SystemConfiguration)GUIConfiguration.getInstance()).MammographyFlowInUse != "MF_US_MM")
+                if (GUIConfiguration.getInstance().MammographyFlowInUse != "MF_US_MM")
                 {
                     OutputMessage = GUIIntercept.ApplyTranslation("New US mammography workflow is not active.");
                     result = ResultType.Fail;
@@ -50,7 +50,7 @@ namespace Velneto.RISr2.DocumentDistribution
                 if (docTypeKey == null)
                 {
                     decimal dKey;
-                    bool success = decimal.TryParse(((SystemConfiguration)GUIConfiguration.getInstance()).DocumentTypeLayLetter, out dKey);
+                    bool success = decimal.TryParse(GUIConfiguration.getInstance().DocumentTypeLayLetter, out dKey);
                     if (success)
                     {
                         docTypeKey = dKey;
@@ -163,27 +163,27 @@ namespace Velneto.RISr2.DocumentDistribution
                         {
                             // The Contains check on ddkeys keeps each document key once, even when
                             // several links or auto texts match it.
-                            if (ppsCodesKeys.Contains((decimal)sps_row.SPS_CODE_KEY) && !ddkeys.Contains(dr.DOCUMENT_KEY))
+                            if (ppsCodesKeys.Contains(sps_row.SPS_CODE_KEY) && !ddkeys.Contains(dr.DOCUMENT_KEY))
                             {
-                                ddkeys.Add((dr.DOCUMENT_KEY));
+                                ddkeys.Add(dr.DOCUMENT_KEY);
                             }
                         }
 
                         Velneto.RISr2.Datastore.WebReference.Document.DOCUMENT_X_RP_CODERow[] rp_codes = dr.GetDOCUMENT_X_RP_CODERows();
                         foreach (Velneto.RISr2.Datastore.WebReference.Document.DOCUMENT_X_RP_CODERow rp_row in rp_codes)
                         {
-                            if (reqProcKeys.Contains((decimal)rp_row.RP_CODE_KEY) && !ddkeys.Contains(dr.DOCUMENT_KEY))
+                            if (reqProcKeys.Contains(rp_row.RP_CODE_KEY) && !ddkeys.Contains(dr.DOCUMENT_KEY))
                             {
-                                ddkeys.Add((dr.DOCUMENT_KEY));
+                                ddkeys.Add(dr.DOCUMENT_KEY);
                             }
                         }
 
                         Velneto.RISr2.Datastore.WebReference.Document.DOCUMENT_X_STUDY_SERIESRow[] series = dr.GetDOCUMENT_X_STUDY_SERIESRows();
                         foreach (Velneto.RISr2.Datastore.WebReference.Document.DOCUMENT_X_STUDY_SERIESRow s_row in series)
                         {
-                            if (seriesKeys.Contains((decimal)s_row.STUDY_SERIES_KEY) && !ddkeys.Contains(dr.DOCUMENT_KEY))
+                            if (seriesKeys.Contains(s_row.STUDY_SERIES_KEY) && !ddkeys.Contains(dr.DOCUMENT_KEY))
                             {
-                                ddkeys.Add((dr.DOCUMENT_KEY));
+                                ddkeys.Add(dr.DOCUMENT_KEY);
                             }
                         }
                     }
@@ -215,13 +215,13 @@ namespace Velneto.RISr2.DocumentDistribution
 
             // The patient's language is used only when the configuration enables it and the first
             // PERSON row has a language key. Otherwise the default system language is used.
-            if (((SystemConfiguration)GUIConfiguration.getInstance()).PatientLanguageLayLetters)
+            if (GUIConfiguration.getInstance().PatientLanguageLayLetters)
             {
                 //against patient language
                 if (aDSC.patientDetail.PERSON[0].IsLANGUAGE_KEYNull())
                 {
                     //use default system language
-                    LanguageFilter = " AND (" + aDSC.patientDetail.PERSON.LANGUAGE_KEYColumn.ColumnName + " = " + ((SystemConfiguration)GUIConfiguration.getInstance()).DefaultSystemLanguageKey + ")";
+                    LanguageFilter = " AND (" + aDSC.patientDetail.PERSON.LANGUAGE_KEYColumn.ColumnName + " = " + GUIConfiguration.getInstance().DefaultSystemLanguageKey + ")";
                 }
                 else
                 {
@@ -232,7 +232,7 @@ namespace Velneto.RISr2.DocumentDistribution
             else
             {
                 //use default system language
-                LanguageFilter = " AND (" + aDSC.patientDetail.PERSON.LANGUAGE_KEYColumn.ColumnName + " = " + ((SystemConfiguration)GUIConfiguration.getInstance()).DefaultSystemLanguageKey + ")";
+                LanguageFilter = " AND (" + aDSC.patientDetail.PERSON.LANGUAGE_KEYColumn.ColumnName + " = " + GUIConfiguration.getInstance().DefaultSystemLanguageKey + ")";
             }
 
             return LanguageFilter;

@@ -32,7 +32,7 @@ namespace Velneto.RISr2.DocumentDistribution
             try
             {
                 //Check if US MFlow is active
-                if ((GUIConfiguration.getInstance() as SystemConfiguration).MammographyFlowInUse != "US_MM")
+                if (GUIConfiguration.getInstance().MammographyFlowInUse != "US_MM")
                 {
                     OutputMessage = GUIIntercept.ApplyTranslation("Old US mammography workflow is not active.");
                     result = ResultType.Fail;
@@ -52,7 +52,7 @@ namespace Velneto.RISr2.DocumentDistribution
                     decimal layLetterDocType;
                     // The configured value is a string; when it does not parse as a decimal, the
                     // request fails instead of going on without a document type.
-                    bool parseResult = decimal.TryParse((GUIConfiguration.getInstance() as SystemConfiguration).DocumentTypeLayLetter, out layLetterDocType);
+                    bool parseResult = decimal.TryParse(GUIConfiguration.getInstance().DocumentTypeLayLetter, out layLetterDocType);
                     if (parseResult)
                     {
                         docTypeKey = layLetterDocType;
@@ -222,11 +222,11 @@ namespace Velneto.RISr2.DocumentDistribution
             string filter = string.Empty;
             // When patient language is enabled, a patient without a language key gets the default
             // system language; when it is off, the default language is always used.
-            if ((GUIConfiguration.getInstance() as SystemConfiguration).PatientLanguageLayLetters)
+            if (GUIConfiguration.getInstance().PatientLanguageLayLetters)
             {
                 if (aDSC.patientDetail.PERSON[0].IsLANGUAGE_KEYNull())
                 {
-                    filter = " AND (" + aDSC.patientDetail.PERSON.LANGUAGE_KEYColumn.ColumnName + " = " + (GUIConfiguration.getInstance() as SystemConfiguration).DefaultSystemLanguageKey + ")";
+                    filter = " AND (" + aDSC.patientDetail.PERSON.LANGUAGE_KEYColumn.ColumnName + " = " + GUIConfiguration.getInstance().DefaultSystemLanguageKey + ")";
                 }
                 else
                 {
@@ -235,7 +235,7 @@ namespace Velneto.RISr2.DocumentDistribution
             }
             else
             {
-                filter = " AND (" + aDSC.patientDetail.PERSON.LANGUAGE_KEYColumn.ColumnName + " = " + (GUIConfiguration.getInstance() as SystemConfiguration).DefaultSystemLanguageKey + ")";
+                filter = " AND (" + aDSC.patientDetail.PERSON.LANGUAGE_KEYColumn.ColumnName + " = " + GUIConfiguration.getInstance().DefaultSystemLanguageKey + ")";
             }
 
             return filter;

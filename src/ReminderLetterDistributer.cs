@@ -32,7 +32,7 @@ namespace Velneto.RISr2.DocumentDistribution
             try
             {
                 //Check if US MFlow is active
-                if ((GUIConfiguration.getInstance() as SystemConfiguration).MammographyFlowInUse != "MF_US_MM")
+                if (GUIConfiguration.getInstance().MammographyFlowInUse != "MF_US_MM")
                 {
                     OutputMessage = GUIIntercept.ApplyTranslation("New US mammography workflow is not active.");
                     result = ResultType.Fail;
