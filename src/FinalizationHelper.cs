@@ -85,25 +85,21 @@ namespace Velneto.RISr2.DocumentDistribution
 
         public static bool IsSpeechFormatingRemoved(ReportDetail ReportDS)
         {
-            // Compares against the literal 1, so this stays correct only while
-            // SPEECH_FORMATING_REMOVED keeps that numeric value.
-            return (ReportDS != null && ReportDS.REPORT.Count > 0 && !ReportDS.REPORT[0].IsFINALIZATION_STATENull() && ((int)ReportDS.REPORT[0].FINALIZATION_STATE == 1));
+            return (ReportDS != null && ReportDS.REPORT.Count > 0 && !ReportDS.REPORT[0].IsFINALIZATION_STATENull() && ((int)ReportDS.REPORT[0].FINALIZATION_STATE == (int)ReportFinalizationState.SPEECH_FORMATING_REMOVED));
         }
 
         public static bool IsDocumentTextFinalized(ReportDetail ReportDS)
         {
-            // Compares against the literal 2, the value IsDocumentFinalized reaches through
-            // DOCUMENT_TEXT_FINALIZED.
-            return (ReportDS != null && ReportDS.REPORT.Count > 0 && !ReportDS.REPORT[0].IsFINALIZATION_STATENull() && ((int)ReportDS.REPORT[0].FINALIZATION_STATE == 2));
+            return (ReportDS != null && ReportDS.REPORT.Count > 0 && !ReportDS.REPORT[0].IsFINALIZATION_STATENull() && ((int)ReportDS.REPORT[0].FINALIZATION_STATE == (int)ReportFinalizationState.DOCUMENT_TEXT_FINALIZED));
         }
 
         /// <summary>
-        /// Same outcome as IsDocumentFinalized, but written with the literal 2 instead of the enum.
+        /// Same outcome as IsDocumentFinalized.
         /// </summary>
         public static bool IsReportFinalized(ReportDetail ReportDS)
         {
             return (ReportDS != null && ReportDS.REPORT.Count > 0 && !ReportDS.REPORT[0].IsAPPROVED_BY_RESOURCE_ID_KEYNull() &&
-                (ReportDS.REPORT[0].IsFINALIZATION_STATENull() || ((!ReportDS.REPORT[0].IsFINALIZATION_STATENull()) && ((int)ReportDS.REPORT[0].FINALIZATION_STATE == 2))));
+                (ReportDS.REPORT[0].IsFINALIZATION_STATENull() || ((!ReportDS.REPORT[0].IsFINALIZATION_STATENull()) && ((int)ReportDS.REPORT[0].FINALIZATION_STATE == (int)ReportFinalizationState.DOCUMENT_TEXT_FINALIZED))));
         }
 
         public static void SetReportFinalizationState(ReportDetail ReportDS, ReportFinalizationState state)
