@@ -190,16 +190,16 @@ namespace Velneto.RISr2.DocumentDistribution
             {
                 if (!string.IsNullOrEmpty(mErrors[i]))
                 {
-                    string temp;
+                    string reportLabel;
                     if (dscList.List[i] == null ||dscList.List[i].reportDetail == null||dscList.List[i].reportDetail.REPORT.Count == 0)
                     {
-                        temp = "Index #" + i;
+                        reportLabel = "Index #" + i;
                     }
                     else
                     {
-                        temp = string.Format("ReportKey {0}, Version {1}", dscList.List[i].reportDetail.REPORT[0].REPORT_KEY, dscList.List[i].reportDetail.REPORT[0].VERSION);
+                        reportLabel = string.Format("ReportKey {0}, Version {1}", dscList.List[i].reportDetail.REPORT[0].REPORT_KEY, dscList.List[i].reportDetail.REPORT[0].VERSION);
                     }
-                    sb.Append(string.Format("{0}: {1}{2}",temp, mErrors[i], Environment.NewLine));
+                    sb.Append(string.Format("{0}: {1}{2}",reportLabel, mErrors[i], Environment.NewLine));
                 }
             }
             return sb.ToString();

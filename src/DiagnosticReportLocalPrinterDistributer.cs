@@ -237,8 +237,7 @@ namespace Velneto.RISr2.DocumentDistribution
 
             if (mDocumentDistributionDetails.PrintCarbonCopy && ReportHelper.HasCCField(map))
             {
-                CarbonCopy ccHelper = null;
-                ccHelper = new CarbonCopy(false);
+                CarbonCopy ccHelper = new CarbonCopy(false);
                 ccHelper.SetCCAddressKeysByReportKey(reportKey);
                 if (ccHelper.GetCCAddressKeys().Count > 0)
                 {

@@ -216,16 +216,16 @@ namespace Velneto.RISr2.DocumentDistribution
                 document = (Document)RISDataStore.getInstance().getLookupTable(document.DataSetName);
 
                 //Locate "active" lay letters for the keys we are interested in
-                foreach (InterpretationType.INTERP_TYPE_X_AUTO_TEXTRow ttrow in rows)
+                foreach (InterpretationType.INTERP_TYPE_X_AUTO_TEXTRow autoTextRow in rows)
                 {
                     // For diagnostic report and CRN types the rows come sorted by
                     // ORG_STRUCTURE_KEY descending and filtered by department. For other types the
                     // sort is empty and the language filter applies instead.
-                    Document.DOCUMENTRow[] rows2 = (Document.DOCUMENTRow[])document.DOCUMENT.Select(document.DOCUMENT.DOCUMENT_TYPE_KEYColumn + " = " + DocumentTypeKey + " AND " + document.DOCUMENT.AUTO_TEXT_KEYColumn + " = " + ttrow.AUTO_TEXT_KEY + " AND ACTIVE = 'Y'" + GetLanguageFilter(DocumentTypeKey, aDSC) + GetOrgStructureFilter(DocumentTypeKey, aDSC), GetOrgStructureSort(DocumentTypeKey));
+                    Document.DOCUMENTRow[] documentRows = (Document.DOCUMENTRow[])document.DOCUMENT.Select(document.DOCUMENT.DOCUMENT_TYPE_KEYColumn + " = " + DocumentTypeKey + " AND " + document.DOCUMENT.AUTO_TEXT_KEYColumn + " = " + autoTextRow.AUTO_TEXT_KEY + " AND ACTIVE = 'Y'" + GetLanguageFilter(DocumentTypeKey, aDSC) + GetOrgStructureFilter(DocumentTypeKey, aDSC), GetOrgStructureSort(DocumentTypeKey));
 
-                    Logger.LogDebug("FindInterpretationDocument - Document keys that contain auto text key " + ttrow.AUTO_TEXT_KEY + " are : " + string.Join(",", rows2.Select(key => key.DOCUMENT_KEY.ToString()).ToArray()), Velneto.RISr2.Logging.LogHandler.Layers.Document);
+                    Logger.LogDebug("FindInterpretationDocument - Document keys that contain auto text key " + autoTextRow.AUTO_TEXT_KEY + " are : " + string.Join(",", documentRows.Select(key => key.DOCUMENT_KEY.ToString()).ToArray()), Velneto.RISr2.Logging.LogHandler.Layers.Document);
 
-                    foreach (Document.DOCUMENTRow drow in rows2)
+                    foreach (Document.DOCUMENTRow drow in documentRows)
                     {
                         // collect the lay letters based on the sps
                         Document.DOCUMENT_X_SPS_CODERow[] SPSCodeRows = drow.GetDOCUMENT_X_SPS_CODERows();
@@ -336,10 +336,10 @@ namespace Velneto.RISr2.DocumentDistribution
                 AutoText autotext = new AutoText();
                 autotext = (AutoText)RISDataStore.getInstance().getLookupTable(autotext.DataSetName);
                 //The patterns list is already ordered properly so we don't need to operate.  Just need to locate proper pattern
-                foreach (InterpretationType.INTERP_TYPE_X_AUTO_TEXTRow ttrow in rows)
+                foreach (InterpretationType.INTERP_TYPE_X_AUTO_TEXTRow autoTextRow in rows)
                 {
 
-                    AutoText.AUTO_TEXT_X_SPSRow[] atXspsRows = (AutoText.AUTO_TEXT_X_SPSRow[])autotext.AUTO_TEXT_X_SPS.Select(autotext.AUTO_TEXT.AUTO_TEXT_KEYColumn + " = " + ttrow.AUTO_TEXT_KEY);
+                    AutoText.AUTO_TEXT_X_SPSRow[] atXspsRows = (AutoText.AUTO_TEXT_X_SPSRow[])autotext.AUTO_TEXT_X_SPS.Select(autotext.AUTO_TEXT.AUTO_TEXT_KEYColumn + " = " + autoTextRow.AUTO_TEXT_KEY);
                     foreach (var atXspsRow in atXspsRows)
                     {
                         // The Contains check keeps each auto text key in the result only once,
@@ -555,9 +555,9 @@ namespace Velneto.RISr2.DocumentDistribution
                 // documents from every department pass.
                 if (!aDSC.ppsDetail.PPS[0].IsMODALITY_KEYNull())
                 {
-                    Modality Modality = new Modality();
-                    Modality = (Modality)RISDataStore.getInstance().getLookupTable(Modality.DataSetName);
-                    modality = Modality.MODALITY.FindByMODALITY_KEY(aDSC.ppsDetail.PPS[0].MODALITY_KEY);
+                    Modality modalityTable = new Modality();
+                    modalityTable = (Modality)RISDataStore.getInstance().getLookupTable(modalityTable.DataSetName);
+                    modality = modalityTable.MODALITY.FindByMODALITY_KEY(aDSC.ppsDetail.PPS[0].MODALITY_KEY);
 
                     string depts=string.Empty;
                     if(modality!=null)
@@ -569,9 +569,9 @@ namespace Velneto.RISr2.DocumentDistribution
                         // In both branches, documents with a null org structure key always match,
                         // so they act as shared templates.
                         if (GUIConfiguration.getInstance().IncludeOrgStructureHeirarchyInTemplates)                    
-                            OrgStructureFilter = " AND (" + Modality.MODALITY.ORG_STRUCTURE_KEYColumn.ColumnName + " in (" + depts + ") OR " + Modality.MODALITY.ORG_STRUCTURE_KEYColumn.ColumnName + " is null)";                    
+                            OrgStructureFilter = " AND (" + modalityTable.MODALITY.ORG_STRUCTURE_KEYColumn.ColumnName + " in (" + depts + ") OR " + modalityTable.MODALITY.ORG_STRUCTURE_KEYColumn.ColumnName + " is null)";                    
                         else
-                            OrgStructureFilter = " AND (" + Modality.MODALITY.ORG_STRUCTURE_KEYColumn.ColumnName + " = " + modality.ORG_STRUCTURE_KEY + " OR " + Modality.MODALITY.ORG_STRUCTURE_KEYColumn.ColumnName + " is null)";
+                            OrgStructureFilter = " AND (" + modalityTable.MODALITY.ORG_STRUCTURE_KEYColumn.ColumnName + " = " + modality.ORG_STRUCTURE_KEY + " OR " + modalityTable.MODALITY.ORG_STRUCTURE_KEYColumn.ColumnName + " is null)";
                     }
                     
                 }

@@ -44,10 +44,10 @@ namespace Velneto.RISr2.DocumentDistribution
             // A null list is replaced locally, so the caller never sees the added mappings in that
             // case.
             if (aMappings == null) aMappings = new List<FieldMapping>();
-            FieldMapping typeKey = new FieldMapping("ReportDetail", "REPORT", "APPROVED_BY_RESOURCE_ID_KEY");
-            FieldMapping seqNo = new FieldMapping("ReportDetail", "REPORT", "APPROVED_DATE");
-            aMappings.Add(typeKey);
-            aMappings.Add(seqNo);
+            FieldMapping approvedByMapping = new FieldMapping("ReportDetail", "REPORT", "APPROVED_BY_RESOURCE_ID_KEY");
+            FieldMapping approvedDateMapping = new FieldMapping("ReportDetail", "REPORT", "APPROVED_DATE");
+            aMappings.Add(approvedByMapping);
+            aMappings.Add(approvedDateMapping);
         }
 
         public static bool FinalizeReportOnLastSignButton()

@@ -95,7 +95,7 @@ namespace Velneto.RISr2.DocumentDistribution
             result = ResultType.Success;
             try
             {
-                List<decimal> ddkeys = new List<decimal>();
+                List<decimal> documentKeys = new List<decimal>();
 
                 //do not resolve when conditions are not fulfilled
                 if ((aDSC.ppsDetail == null || aDSC.ppsDetail.INTERPRETATION_RESOLUTION.Count == 0) && //verify that not the previously added data
@@ -103,11 +103,11 @@ namespace Velneto.RISr2.DocumentDistribution
                 {
                     // An empty list means there is nothing to send, which differs from null. Null
                     // is returned only after an exception.
-                    return ddkeys;
+                    return documentKeys;
                 }
 
                 //check for choosen interpretation type
-                List<Document.DOCUMENTRow> drr = null;
+                List<Document.DOCUMENTRow> documentRows = null;
                 // A resolution row in ppsDetail takes priority over the report's interpretation
                 // type. The report is used only when that row is absent.
                 if (aDSC.ppsDetail != null && aDSC.ppsDetail.INTERPRETATION_RESOLUTION.Count > 0)
@@ -117,29 +117,29 @@ namespace Velneto.RISr2.DocumentDistribution
                     {
                         // A stored letter key that still passes validation is reused as the only
                         // result, and no document search is done.
-                        ddkeys.Add(aDSC.ppsDetail.INTERPRETATION_RESOLUTION[0].INTERPRETATION_LETTER_KEY);
+                        documentKeys.Add(aDSC.ppsDetail.INTERPRETATION_RESOLUTION[0].INTERPRETATION_LETTER_KEY);
                     }
                     else
                     {
                         //strore new selection
-                        drr = DistributionUtils.FindInterpretationDocument(aDSC.ppsDetail.INTERPRETATION_RESOLUTION[0].INTERPRETATION_TYPE_KEY, docTypeKey, aDSC);
+                        documentRows = DistributionUtils.FindInterpretationDocument(aDSC.ppsDetail.INTERPRETATION_RESOLUTION[0].INTERPRETATION_TYPE_KEY, docTypeKey, aDSC);
                     }
                 }
                 else if (aDSC.reportDetail != null && aDSC.reportDetail.REPORT.Count > 0 && !aDSC.reportDetail.REPORT[0].IsINTERPRETATION_TYPE_KEYNull())//No DS defined but valid for now, look for doc
                 {
                     //interpretatio type from report
-                    drr = DistributionUtils.FindInterpretationDocument(aDSC.reportDetail.REPORT[0].INTERPRETATION_TYPE_KEY, docTypeKey, aDSC);
+                    documentRows = DistributionUtils.FindInterpretationDocument(aDSC.reportDetail.REPORT[0].INTERPRETATION_TYPE_KEY, docTypeKey, aDSC);
 
                 }
 
-                // drr stays null when a stored letter key was reused, so only that key is
+                // documentRows stays null when a stored letter key was reused, so only that key is
                 // returned.
-                if (drr != null)
+                if (documentRows != null)
                 {
-                    foreach (Document.DOCUMENTRow dr in drr)
-                        ddkeys.Add(dr.DOCUMENT_KEY);
+                    foreach (Document.DOCUMENTRow documentRow in documentRows)
+                        documentKeys.Add(documentRow.DOCUMENT_KEY);
                 }
-                return ddkeys;
+                return documentKeys;
             }
             catch (Exception e)
             {

@@ -40,7 +40,7 @@ namespace Velneto.RISr2.DocumentDistribution
                 // First check if BIRADS is set at all
                 if (aDSC.findingDetail == null || aDSC.findingDetail.FINAL_ASSESMENT.Count == 0 || aDSC.findingDetail.FINAL_ASSESMENT[0].IsBIRADS_KEYNull())
                 {
-                    OutputMessage = GUIIntercept.ApplyTranslation("BIRADS is not set for the study."); ;
+                    OutputMessage = GUIIntercept.ApplyTranslation("BIRADS is not set for the study.");
                     result = ResultType.Fail;
                     return -1;
                 }
@@ -90,12 +90,12 @@ namespace Velneto.RISr2.DocumentDistribution
             result = ResultType.Success;
             try
             {
-                List<decimal> ddkeys = new List<decimal>();
+                List<decimal> documentKeys = new List<decimal>();
 
                 //do not resolve when conditions are not fulfilled
                 if (aDSC.findingDetail == null || aDSC.findingDetail.FINAL_ASSESMENT.Count == 0)
                 {
-                    return ddkeys;
+                    return documentKeys;
                 }
 
                 // Procedure code keys are collected per PPS row. When a row has no code of its
@@ -112,13 +112,13 @@ namespace Velneto.RISr2.DocumentDistribution
                     }
                     else
                     {
-                        SPSDetail.SPS_X_PPSRow[] sxp = (SPSDetail.SPS_X_PPSRow[])(aDSC.spsDetail.SPS_X_PPS).Select("PPS_KEY = " + aDSC.ppsDetail.PPS[i].PPS_KEY);
-                        if (sxp.Length > 0)
+                        SPSDetail.SPS_X_PPSRow[] spsXppsRows = (SPSDetail.SPS_X_PPSRow[])aDSC.spsDetail.SPS_X_PPS.Select("PPS_KEY = " + aDSC.ppsDetail.PPS[i].PPS_KEY);
+                        if (spsXppsRows.Length > 0)
                         {
-                            SPSDetail.SPSRow[] sr = (SPSDetail.SPSRow[])(aDSC.spsDetail.SPS).Select("SPS_ID = " + sxp[0].SPS_ID);
-                            if (sr.Length > 0)
+                            SPSDetail.SPSRow[] spsRows = (SPSDetail.SPSRow[])aDSC.spsDetail.SPS.Select("SPS_ID = " + spsXppsRows[0].SPS_ID);
+                            if (spsRows.Length > 0)
                             {
-                                ppsCodesKeys.Add(sr[0].SPS_CODE_KEY);
+                                ppsCodesKeys.Add(spsRows[0].SPS_CODE_KEY);
                             }
                         }
                     }
@@ -130,11 +130,11 @@ namespace Velneto.RISr2.DocumentDistribution
 
                 // Every requested procedure adds its code. Its study series is added only when one
                 // is set.
-                foreach (SPSDetail.REQUESTED_PROCEDURERow rsr in aDSC.spsDetail.REQUESTED_PROCEDURE)
+                foreach (SPSDetail.REQUESTED_PROCEDURERow rpRow in aDSC.spsDetail.REQUESTED_PROCEDURE)
                 {
-                    reqProcKeys.Add(rsr.RP_CODE_KEY);
-                    if (!rsr.IsSTUDY_SERIES_KEYNull())
-                        seriesKeys.Add(rsr.STUDY_SERIES_KEY);
+                    reqProcKeys.Add(rpRow.RP_CODE_KEY);
+                    if (!rpRow.IsSTUDY_SERIES_KEYNull())
+                        seriesKeys.Add(rpRow.STUDY_SERIES_KEY);
                 }
 
                 //get autotext
@@ -143,53 +143,53 @@ namespace Velneto.RISr2.DocumentDistribution
                 // BIRADS to auto-text links are filtered by document type, the first assessment's
                 // BIRADS key and language. Each matching auto text then selects active documents
                 // of the same type and language.
-                Birads.BIRADS_X_AUTO_TEXTRow[] bar = (Birads.BIRADS_X_AUTO_TEXTRow[])((birads.BIRADS_X_AUTO_TEXT).Select(birads.BIRADS_X_AUTO_TEXT.DOCUMENT_TYPE_KEYColumn + " = " + docTypeKey + " AND " + birads.BIRADS_X_AUTO_TEXT.BIRADS_KEYColumn + " = " + aDSC.findingDetail.FINAL_ASSESMENT[0].BIRADS_KEY + GetLanguageFilter(aDSC)));
+                Birads.BIRADS_X_AUTO_TEXTRow[] autoTexts = (Birads.BIRADS_X_AUTO_TEXTRow[])birads.BIRADS_X_AUTO_TEXT.Select(birads.BIRADS_X_AUTO_TEXT.DOCUMENT_TYPE_KEYColumn + " = " + docTypeKey + " AND " + birads.BIRADS_X_AUTO_TEXT.BIRADS_KEYColumn + " = " + aDSC.findingDetail.FINAL_ASSESMENT[0].BIRADS_KEY + GetLanguageFilter(aDSC));
 
                 //get assigned documents based on criteria
-                Velneto.RISr2.Datastore.WebReference.Document doc = new Velneto.RISr2.Datastore.WebReference.Document();
-                doc = (Velneto.RISr2.Datastore.WebReference.Document)RISDataStore.getInstance().getLookupTable(doc.DataSetName);
-                foreach (Birads.BIRADS_X_AUTO_TEXTRow brw in bar)
+                Document document = new Document();
+                document = (Document)RISDataStore.getInstance().getLookupTable(document.DataSetName);
+                foreach (Birads.BIRADS_X_AUTO_TEXTRow autoText in autoTexts)
                 {
                     // The language filter is applied again on the documents themselves, because
                     // the auto-text match alone does not limit them to one language.
-                    Velneto.RISr2.Datastore.WebReference.Document.DOCUMENTRow[] drr = (Velneto.RISr2.Datastore.WebReference.Document.DOCUMENTRow[])(doc.DOCUMENT).Select(doc.DOCUMENT.DOCUMENT_TYPE_KEYColumn + " = " + docTypeKey + " AND " + doc.DOCUMENT.AUTO_TEXT_KEYColumn + " = " + brw.AUTO_TEXT_KEY + " AND ACTIVE = 'Y'" + GetLanguageFilter(aDSC));
-                    foreach (Velneto.RISr2.Datastore.WebReference.Document.DOCUMENTRow dr in drr)
+                    Document.DOCUMENTRow[] documentRows = (Document.DOCUMENTRow[])document.DOCUMENT.Select(document.DOCUMENT.DOCUMENT_TYPE_KEYColumn + " = " + docTypeKey + " AND " + document.DOCUMENT.AUTO_TEXT_KEYColumn + " = " + autoText.AUTO_TEXT_KEY + " AND ACTIVE = 'Y'" + GetLanguageFilter(aDSC));
+                    foreach (Document.DOCUMENTRow documentRow in documentRows)
                     {
                         // A document qualifies if any one of its SPS codes, RP codes or study
                         // series matches this study. The three checks are alternatives, not all
                         // required.
-                        Velneto.RISr2.Datastore.WebReference.Document.DOCUMENT_X_SPS_CODERow[] sps_codes = dr.GetDOCUMENT_X_SPS_CODERows();
-                        foreach (Velneto.RISr2.Datastore.WebReference.Document.DOCUMENT_X_SPS_CODERow sps_row in sps_codes)
+                        Document.DOCUMENT_X_SPS_CODERow[] spsCodeRows = documentRow.GetDOCUMENT_X_SPS_CODERows();
+                        foreach (Document.DOCUMENT_X_SPS_CODERow spsCodeRow in spsCodeRows)
                         {
-                            // The Contains check on ddkeys keeps each document key once, even when
+                            // The Contains check on documentKeys keeps each document key once, even when
                             // several links or auto texts match it.
-                            if (ppsCodesKeys.Contains(sps_row.SPS_CODE_KEY) && !ddkeys.Contains(dr.DOCUMENT_KEY))
+                            if (ppsCodesKeys.Contains(spsCodeRow.SPS_CODE_KEY) && !documentKeys.Contains(documentRow.DOCUMENT_KEY))
                             {
-                                ddkeys.Add(dr.DOCUMENT_KEY);
+                                documentKeys.Add(documentRow.DOCUMENT_KEY);
                             }
                         }
 
-                        Velneto.RISr2.Datastore.WebReference.Document.DOCUMENT_X_RP_CODERow[] rp_codes = dr.GetDOCUMENT_X_RP_CODERows();
-                        foreach (Velneto.RISr2.Datastore.WebReference.Document.DOCUMENT_X_RP_CODERow rp_row in rp_codes)
+                        Document.DOCUMENT_X_RP_CODERow[] rpCodeRows = documentRow.GetDOCUMENT_X_RP_CODERows();
+                        foreach (Document.DOCUMENT_X_RP_CODERow rpCodeRow in rpCodeRows)
                         {
-                            if (reqProcKeys.Contains(rp_row.RP_CODE_KEY) && !ddkeys.Contains(dr.DOCUMENT_KEY))
+                            if (reqProcKeys.Contains(rpCodeRow.RP_CODE_KEY) && !documentKeys.Contains(documentRow.DOCUMENT_KEY))
                             {
-                                ddkeys.Add(dr.DOCUMENT_KEY);
+                                documentKeys.Add(documentRow.DOCUMENT_KEY);
                             }
                         }
 
-                        Velneto.RISr2.Datastore.WebReference.Document.DOCUMENT_X_STUDY_SERIESRow[] series = dr.GetDOCUMENT_X_STUDY_SERIESRows();
-                        foreach (Velneto.RISr2.Datastore.WebReference.Document.DOCUMENT_X_STUDY_SERIESRow s_row in series)
+                        Document.DOCUMENT_X_STUDY_SERIESRow[] studySeriesRows = documentRow.GetDOCUMENT_X_STUDY_SERIESRows();
+                        foreach (Document.DOCUMENT_X_STUDY_SERIESRow studySeriesRow in studySeriesRows)
                         {
-                            if (seriesKeys.Contains(s_row.STUDY_SERIES_KEY) && !ddkeys.Contains(dr.DOCUMENT_KEY))
+                            if (seriesKeys.Contains(studySeriesRow.STUDY_SERIES_KEY) && !documentKeys.Contains(documentRow.DOCUMENT_KEY))
                             {
-                                ddkeys.Add(dr.DOCUMENT_KEY);
+                                documentKeys.Add(documentRow.DOCUMENT_KEY);
                             }
                         }
                     }
                 }
 
-                return ddkeys;
+                return documentKeys;
             }
             catch (Exception e)
             {

@@ -352,29 +352,29 @@ namespace Velneto.RISr2.DocumentDistribution
                         // The auto text document and its map are written side by side as ATkey.doc
                         // and ATkey.xml so that InsertDocumentMap can locate the map next to the
                         // file; both are removed once inserted.
-                        string bookmarkName = Path.Combine( ReportingSettings.ReportingAutoTextPath, "AT" + aDocRow.AUTO_TEXT_KEY.ToString() + ".doc" );
-                        File.WriteAllBytes( bookmarkName, autoTextDetails.Doc );
-                        File.WriteAllText( Path.ChangeExtension( bookmarkName, ".xml" ), autoTextDetails.Map );
+                        string autoTextFileName = Path.Combine( ReportingSettings.ReportingAutoTextPath, "AT" + aDocRow.AUTO_TEXT_KEY.ToString() + ".doc" );
+                        File.WriteAllBytes( autoTextFileName, autoTextDetails.Doc );
+                        File.WriteAllText( Path.ChangeExtension( autoTextFileName, ".xml" ), autoTextDetails.Map );
 
                         mAsposeHelper.Unprotect();
                         // The placeholder is cleared to a single space before the auto text is
                         // inserted at its bookmark.
                         mAsposeHelper.SetFieldValue( autoTextFields[0], " ", DocumentMap.FieldContentType.Static );
 
-                        List<Field> oldFields = mAsposeHelper.DocumentMap.InsertDocumentMap( autoTextFields[0].Id, bookmarkName );
-                        if( File.Exists( bookmarkName ) == true )
+                        List<Field> oldFields = mAsposeHelper.DocumentMap.InsertDocumentMap( autoTextFields[0].Id, autoTextFileName );
+                        if( File.Exists( autoTextFileName ) == true )
                         {
                             if( mAsposeHelper.Document != null )
                             {
-                                mAsposeHelper.InsertDocumentAtBookmark( autoTextFields[0].Id, bookmarkName );
+                                mAsposeHelper.InsertDocumentAtBookmark( autoTextFields[0].Id, autoTextFileName );
                                 
                                 // Renames bookmarks from the inserted document so they line up
                                 // with the merged map's field list.
                                 mAsposeHelper.RenameBookmarks( mAsposeHelper.DocumentMap.OldFields, oldFields );
                             }
                         }
-                        File.Delete( bookmarkName );
-                        File.Delete( Path.ChangeExtension( bookmarkName, ".xml" ) );
+                        File.Delete( autoTextFileName );
+                        File.Delete( Path.ChangeExtension( autoTextFileName, ".xml" ) );
                     }
 
                     //

@@ -132,8 +132,7 @@ namespace Velneto.RISr2.DocumentDistribution
                                 }
                             }
 
-                            DataSetContainerList containerList = null;
-                            containerList = RISDataStore.getInstance().getDSCsByKeysForLetterDistribution(orderKeys.ToArray(), requestedProcIDs.ToArray(), reportKeys.ToArray());
+                            DataSetContainerList containerList = RISDataStore.getInstance().getDSCsByKeysForLetterDistribution(orderKeys.ToArray(), requestedProcIDs.ToArray(), reportKeys.ToArray());
 
                             AddValuesFromRISContext(containerList, dataSource);
 

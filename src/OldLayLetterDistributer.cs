@@ -113,15 +113,15 @@ namespace Velneto.RISr2.DocumentDistribution
                     }
                     else
                     {
-                        SPSDetail.SPS_X_PPSRow[] arSPS = (SPSDetail.SPS_X_PPSRow[])aDSC.spsDetail.SPS_X_PPS.Select("PPS_KEY = " + aDSC.ppsDetail.PPS[ppsIndex].PPS_KEY);
+                        SPSDetail.SPS_X_PPSRow[] spsXppsRows = (SPSDetail.SPS_X_PPSRow[])aDSC.spsDetail.SPS_X_PPS.Select("PPS_KEY = " + aDSC.ppsDetail.PPS[ppsIndex].PPS_KEY);
 
-                        if (arSPS.Length > 0)
+                        if (spsXppsRows.Length > 0)
                         {
-                            SPSDetail.SPSRow[] arSps = (SPSDetail.SPSRow[])aDSC.spsDetail.SPS.Select("SPS_ID = " + arSPS[0].SPS_ID);
+                            SPSDetail.SPSRow[] spsRows = (SPSDetail.SPSRow[])aDSC.spsDetail.SPS.Select("SPS_ID = " + spsXppsRows[0].SPS_ID);
 
-                            if (arSps.Length > 0)
+                            if (spsRows.Length > 0)
                             {
-                                ppsCodeList.Add(arSps[0].SPS_CODE_KEY);
+                                ppsCodeList.Add(spsRows[0].SPS_CODE_KEY);
                             }
                         }
                     }
@@ -137,12 +137,12 @@ namespace Velneto.RISr2.DocumentDistribution
                     }
                 }
 
-                Birads bButils = new Birads();
-                bButils = (Birads)RISDataStore.getInstance().getLookupTable(bButils.DataSetName);
+                Birads birads = new Birads();
+                birads = (Birads)RISDataStore.getInstance().getLookupTable(birads.DataSetName);
                 
-                Birads.BIRADS_X_AUTO_TEXTRow[] autoTexts = (Birads.BIRADS_X_AUTO_TEXTRow[])bButils.BIRADS_X_AUTO_TEXT.Select(
-                    bButils.BIRADS_X_AUTO_TEXT.DOCUMENT_TYPE_KEYColumn + " = " + docTypeKey +
-                    " AND " + bButils.BIRADS_X_AUTO_TEXT.BIRADS_KEYColumn + " = " + aDSC.ppsDetail.PPS[0].BIRADS_KEY + GetLanguageFilter(aDSC));
+                Birads.BIRADS_X_AUTO_TEXTRow[] autoTexts = (Birads.BIRADS_X_AUTO_TEXTRow[])birads.BIRADS_X_AUTO_TEXT.Select(
+                    birads.BIRADS_X_AUTO_TEXT.DOCUMENT_TYPE_KEYColumn + " = " + docTypeKey +
+                    " AND " + birads.BIRADS_X_AUTO_TEXT.BIRADS_KEYColumn + " = " + aDSC.ppsDetail.PPS[0].BIRADS_KEY + GetLanguageFilter(aDSC));
 
                 Document document = new Document();
                 document = (Document)RISDataStore.getInstance().getLookupTable(document.DataSetName);
@@ -154,11 +154,11 @@ namespace Velneto.RISr2.DocumentDistribution
                         document.DOCUMENT.AUTO_TEXT_KEYColumn + " = " + abText.AUTO_TEXT_KEY + " AND ACTIVE = 'Y'" + GetLanguageFilter(aDSC));
                     foreach (Document.DOCUMENTRow documentRow in documentRows)
                     {
-                        Document.DOCUMENT_X_SPS_CODERow[] sparows = documentRow.GetDOCUMENT_X_SPS_CODERows();
+                        Document.DOCUMENT_X_SPS_CODERow[] spsCodeRows = documentRow.GetDOCUMENT_X_SPS_CODERows();
                         
-                        foreach (Document.DOCUMENT_X_SPS_CODERow sparow in sparows)
+                        foreach (Document.DOCUMENT_X_SPS_CODERow spsCodeRow in spsCodeRows)
                         {
-                            if (ppsCodeList.Contains(sparow.SPS_CODE_KEY))
+                            if (ppsCodeList.Contains(spsCodeRow.SPS_CODE_KEY))
                             {
                                 // A document linked through several codes or series is still added
                                 // only once.
@@ -172,9 +172,9 @@ namespace Velneto.RISr2.DocumentDistribution
                         Document.DOCUMENT_X_RP_CODERow[] rpRows = documentRow.GetDOCUMENT_X_RP_CODERows();
                         
 
-                        foreach (Document.DOCUMENT_X_RP_CODERow rprow in rpRows)
+                        foreach (Document.DOCUMENT_X_RP_CODERow rpRow in rpRows)
                         {
-                            if (rpCodeList.Contains(rprow.RP_CODE_KEY))
+                            if (rpCodeList.Contains(rpRow.RP_CODE_KEY))
                             {
                                 if (!resolvedDocKeys.Contains(documentRow.DOCUMENT_KEY))
                                 {
